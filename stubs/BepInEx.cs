@@ -10,19 +10,16 @@ using UnityEngine;
 
 namespace BepInEx
 {
-	[AttributeUsage(AttributeTargets.Class)]
 	public class BepInPlugin : Attribute
 	{
 		public BepInPlugin(string GUID, string Name, string Version)
 		{
 			this.GUID = GUID;
 			this.Name = Name;
-			this.Version = Version;
 		}
 
 		public string GUID { get; }
 		public string Name { get; }
-		public string Version { get; }
 	}
 
 	public abstract class BaseUnityPlugin : MonoBehaviour
