@@ -31,8 +31,9 @@ namespace RuneFoxMods.DynamicSkins
 			foreach (var destroyedModel in appliedModifications.Keys.Where(model => !model).ToList())
 				appliedModifications.Remove(destroyedModel);
 
+			var registered = skinDefs.Contains(self);
 			var applied = appliedModifications.TryGetValue(modelObject, out var placed);
-			if (skinDefs.Contains(self) && !applied)
+			if (registered && !applied)
 			{
 				appliedModifications[modelObject] = placed = new List<GameObject>();
 				try
@@ -46,7 +47,7 @@ namespace RuneFoxMods.DynamicSkins
 					InstanceLogger.LogError(e);
 				}
 			}
-			else if (!skinDefs.Contains(self) && applied)
+			else if (!registered && applied)
 			{
 				foreach (var copy in placed)
 					UnityEngine.Object.Destroy(copy);
