@@ -16,9 +16,9 @@ namespace RoR2
 		public SkinDef[] baseSkins;
 		public UnlockableDef unlockableDef;
 
-		public void Apply(GameObject model) => HookEndpointManager.Chain<SkinDef, GameObject>(typeof(SkinDef).GetMethod(nameof(Apply)), (self, modelObject) => self.ApplyParams(modelObject))(this, model);
+		public void Apply(GameObject model) => HookEndpointManager.Chain<SkinDef, GameObject>(typeof(SkinDef).GetMethod(nameof(Apply)), (self, modelObject) => self.ApplyParams())(this, model);
 
-		void ApplyParams(GameObject model)
+		void ApplyParams()
 		{
 			foreach (var rendererInfo in skinDefParams.rendererInfos)
 				rendererInfo.renderer.sharedMaterial = rendererInfo.defaultMaterial;
