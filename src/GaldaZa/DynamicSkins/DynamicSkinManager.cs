@@ -14,6 +14,7 @@ namespace RuneFoxMods.DynamicSkins
 		readonly Dictionary<string, SortedList<int, Modification>> modificationsBySkin = new Dictionary<string, SortedList<int, Modification>>();
 		readonly HashSet<SkinDef> skinDefs = new HashSet<SkinDef>();
 		readonly Dictionary<GameObject, List<GameObject>> appliedModifications = new Dictionary<GameObject, List<GameObject>>();
+		readonly Dictionary<GameObject, SkinDef> appliedSkins = new Dictionary<GameObject, SkinDef>();
 
 		public void AddModification(string skinNameToken, int boneIndex, Modification modification)
 		{
@@ -29,13 +30,24 @@ namespace RuneFoxMods.DynamicSkins
 			orig(self, modelObject);
 
 			foreach (var destroyedModel in appliedModifications.Keys.Where(model => !model).ToList())
+			{
 				appliedModifications.Remove(destroyedModel);
+				appliedSkins.Remove(destroyedModel);
+			}
 
 			var registered = skinDefs.Contains(self);
 			var applied = appliedModifications.TryGetValue(modelObject, out var placed);
+			if (applied && (!registered || appliedSkins[modelObject] != self))
+			{
+				foreach (var copy in placed)
+					UnityEngine.Object.Destroy(copy);
+				appliedModifications.Remove(modelObject);
+				applied = false;
+			}
 			if (registered && !applied)
 			{
 				appliedModifications[modelObject] = placed = new List<GameObject>();
+				appliedSkins[modelObject] = self;
 				try
 				{
 					foreach (var modification in modificationsBySkin[self.nameToken].Values)
@@ -46,12 +58,6 @@ namespace RuneFoxMods.DynamicSkins
 					InstanceLogger.LogWarning($"Failed to apply the modifications of \"{self.name}\" to \"{modelObject.name}\"");
 					InstanceLogger.LogError(e);
 				}
-			}
-			else if (!registered && applied)
-			{
-				foreach (var copy in placed)
-					UnityEngine.Object.Destroy(copy);
-				appliedModifications.Remove(modelObject);
 			}
 		}
 
