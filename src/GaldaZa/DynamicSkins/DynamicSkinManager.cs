@@ -13,8 +13,7 @@ namespace RuneFoxMods.DynamicSkins
 
 		readonly Dictionary<string, SortedList<int, Modification>> modificationsBySkin = new Dictionary<string, SortedList<int, Modification>>();
 		readonly HashSet<SkinDef> skinDefs = new HashSet<SkinDef>();
-		readonly Dictionary<GameObject, List<GameObject>> appliedModifications = new Dictionary<GameObject, List<GameObject>>();
-		readonly Dictionary<GameObject, SkinDef> appliedSkins = new Dictionary<GameObject, SkinDef>();
+		readonly Dictionary<GameObject, (SkinDef skin, List<GameObject> placed)> appliedModifications = new Dictionary<GameObject, (SkinDef skin, List<GameObject> placed)>();
 
 		public void AddModification(string skinNameToken, int boneIndex, Modification modification)
 		{
@@ -30,14 +29,12 @@ namespace RuneFoxMods.DynamicSkins
 			orig(self, modelObject);
 
 			foreach (var destroyedModel in appliedModifications.Keys.Where(model => !model).ToList())
-			{
 				appliedModifications.Remove(destroyedModel);
-				appliedSkins.Remove(destroyedModel);
-			}
 
 			var registered = skinDefs.Contains(self);
-			var applied = appliedModifications.TryGetValue(modelObject, out var placed);
-			if (applied && (!registered || appliedSkins[modelObject] != self))
+			var applied = appliedModifications.TryGetValue(modelObject, out var entry);
+			var placed = entry.placed;
+			if (applied && (!registered || entry.skin != self))
 			{
 				foreach (var copy in placed)
 					UnityEngine.Object.Destroy(copy);
@@ -46,8 +43,7 @@ namespace RuneFoxMods.DynamicSkins
 			}
 			if (registered && !applied)
 			{
-				appliedModifications[modelObject] = placed = new List<GameObject>();
-				appliedSkins[modelObject] = self;
+				appliedModifications[modelObject] = (self, placed = new List<GameObject>());
 				try
 				{
 					foreach (var modification in modificationsBySkin[self.nameToken].Values)
