@@ -33,17 +33,17 @@ namespace RuneFoxMods.DynamicSkins
 
 			var registered = skinDefs.Contains(self);
 			var applied = appliedModifications.TryGetValue(modelObject, out var entry);
-			var placed = entry.placed;
-			if (applied && (!registered || entry.skin != self))
+			if (applied && entry.skin != self)
 			{
-				foreach (var copy in placed)
+				foreach (var copy in entry.placed)
 					UnityEngine.Object.Destroy(copy);
 				appliedModifications.Remove(modelObject);
 				applied = false;
 			}
 			if (registered && !applied)
 			{
-				appliedModifications[modelObject] = (self, placed = new List<GameObject>());
+				var placed = new List<GameObject>();
+				appliedModifications[modelObject] = (self, placed);
 				try
 				{
 					foreach (var modification in modificationsBySkin[self.nameToken].Values)
