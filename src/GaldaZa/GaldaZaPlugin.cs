@@ -1252,7 +1252,7 @@ namespace GaldaZa
 
 		private static void TryAddComponent<T>(GameObject obj) where T : Component
 		{
-			if (obj && !(T)obj.GetComponent<T>())
+			if (obj && !obj.GetComponent<T>())
 				obj.AddComponent<T>();
 		}
 		#endregion
