@@ -123,8 +123,6 @@ namespace UnityEngine
 		public Mesh sharedMesh;
 	}
 
-	public class Light : Component { }
-
 	public class ScriptableObject : Object
 	{
 		public static T CreateInstance<T>() where T : ScriptableObject, new() => new T();

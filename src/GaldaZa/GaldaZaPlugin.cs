@@ -256,7 +256,6 @@ namespace GaldaZa
 				}
 
 				var renderers = mdl.GetComponentsInChildren<Renderer>(true);
-				var lights = mdl.GetComponentsInChildren<Light>(true);
 
 				SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
 				var skinParams = ScriptableObject.CreateInstance<SkinDefParams>();
@@ -382,7 +381,6 @@ namespace GaldaZa
 				}
 
 				var renderers = mdl.GetComponentsInChildren<Renderer>(true);
-				var lights = mdl.GetComponentsInChildren<Light>(true);
 
 				SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
 				var skinParams = ScriptableObject.CreateInstance<SkinDefParams>();
@@ -508,7 +506,6 @@ namespace GaldaZa
 				}
 
 				var renderers = mdl.GetComponentsInChildren<Renderer>(true);
-				var lights = mdl.GetComponentsInChildren<Light>(true);
 
 				SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
 				var skinParams = ScriptableObject.CreateInstance<SkinDefParams>();
@@ -630,7 +627,6 @@ namespace GaldaZa
 				}
 
 				var renderers = mdl.GetComponentsInChildren<Renderer>(true);
-				var lights = mdl.GetComponentsInChildren<Light>(true);
 
 				SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
 				var skinParams = ScriptableObject.CreateInstance<SkinDefParams>();
@@ -806,7 +802,6 @@ namespace GaldaZa
 				}
 
 				var renderers = mdl.GetComponentsInChildren<Renderer>(true);
-				var lights = mdl.GetComponentsInChildren<Light>(true);
 
 				SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
 				var skinParams = ScriptableObject.CreateInstance<SkinDefParams>();
@@ -934,7 +929,6 @@ namespace GaldaZa
 				}
 
 				var renderers = mdl.GetComponentsInChildren<Renderer>(true);
-				var lights = mdl.GetComponentsInChildren<Light>(true);
 
 				SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
 				var skinParams = ScriptableObject.CreateInstance<SkinDefParams>();
@@ -1056,7 +1050,6 @@ namespace GaldaZa
 				}
 
 				var renderers = mdl.GetComponentsInChildren<Renderer>(true);
-				var lights = mdl.GetComponentsInChildren<Light>(true);
 
 				SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
 				var skinParams = ScriptableObject.CreateInstance<SkinDefParams>();
